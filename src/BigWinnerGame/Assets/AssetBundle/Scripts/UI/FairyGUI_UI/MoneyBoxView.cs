@@ -1,0 +1,148 @@
+using FUIFramework;
+using Util;
+using FairyGUI;
+using UnityEngine;
+using DG.Tweening;
+using FairyGUI.Utils;
+
+public class MoneyBoxView : UiBase
+{
+    public override string WinName
+    {
+        get { return "MoneyBoxView"; }
+    }
+    public override string PanelName
+    {
+        get
+        {
+            return "MainPanel";
+        }
+    }
+    public override string[] TionNameArray => new string[] { "t0", "t1", "t2" };
+    #region init
+    protected override void OnInit()
+    {
+        base.OnInit();
+        UiObjs["btnVideo"].asButton.onClick.Add(OnVideo);
+        UiObjs["btnNo"].asButton.onClick.Add(OnClose);
+
+        var graph = UiObjs["holder"].asGraph;
+        var go = new GoWrapper(Singleton<MyGameManager>.Instance.pool.Spawn("effect_hongbao",  Vector3.zero, Quaternion.identity).gameObject);
+        graph.SetNativeObject(go);
+    }
+    void OnClose(EventContext context)
+    {
+        TileButton.CanTouch = true;
+        DoHideAnimation();
+    }
+    void OnVideo(EventContext context)
+    {
+       
+        Singleton<AdControl>.Instance.ShowRwAd("cqg_video", new AndroidControl.Callback(() => { 
+        // 设置视频播放后 action  
+        Singleton<MyGameInfo>.Instance.PigVideo += 1;
+        UiObjs["btnVideo"].asButton.touchable = true;
+
+            if (Singleton<MyGameInfo>.Instance.PigVideo >= 3)
+            {
+                var give = Singleton<MyGameInfo>.Instance.GetHongbao();
+                if (Singleton<MyGameInfo>.Instance.PigProgress>=100)
+                {
+                    give = give * 3;
+                }
+                else
+                {
+                    give = Mathf.Floor(give * 2.4f * 100) / 100;
+                }
+
+                    Singleton<MyGameInfo>.Instance.currHongbao = give;
+                Singleton<MyGameInfo>.Instance.PigVideo = 0;
+                Singleton<MyGameInfo>.Instance.PigProgress = 0;
+                UiObjs["proMoney"].asProgress.value = Singleton<MyGameInfo>.Instance.PigProgress;
+                SetButtonNum(0);
+                Singleton<MyGameInfo>.Instance.currHongbaoType = 3;
+                Singleton<UiManager>.Instance.ShowWind("ObtainView");
+                Check();
+                SetButtonNum(Singleton<MyGameInfo>.Instance.PigVideo);
+                SetVideoButton(false);
+            }
+            else
+            {
+                SetButtonNum(Singleton<MyGameInfo>.Instance.PigVideo);
+            }
+            
+            
+        }), null, null);
+    }
+    void SetButtonNum(int n)
+    {
+        UiObjs["btnVideo"].asButton.GetChild("loderNum").asLoader.url= UIPackage.GetItemURL("MainPanel", n + "_3");
+    }
+    #endregion
+    #region show UI
+
+    protected override void OnShown()
+    {
+        base.OnShown();
+        Check();
+        UiObjs["proMoney"].asProgress.value = Singleton<MyGameInfo>.Instance.PigProgress;
+        SetButtonNum(Singleton<MyGameInfo>.Instance.PigVideo);
+    }
+
+    void Check()
+    {
+        if (Singleton<MyGameInfo>.Instance.PigProgress>=100)
+        {
+            UiObjs["imgRed2"].asImage.grayed = false;
+            UiObjs["imgRed3"].asImage.grayed = false;
+            SetVideoButton(true);
+            UpdateTion("t2");
+            return;
+        }
+        if (Singleton<MyGameInfo>.Instance.PigProgress >= 80)
+        {
+            UiObjs["imgRed2"].asImage.grayed = false;
+            UiObjs["imgRed3"].asImage.grayed = true;
+            SetVideoButton(true);
+            UpdateTion("t1");
+            return;
+        }
+
+            UiObjs["imgRed2"].asImage.grayed = true;
+            UiObjs["imgRed3"].asImage.grayed = true;
+        SetVideoButton(false);
+        if (UiTions["t1"].playing)
+        {
+            UiTions["t1"].Stop();
+        }
+        if (UiTions["t2"].playing)
+        {
+            UiTions["t2"].Stop();
+        }
+        
+    }
+
+    void SetVideoButton(bool b)
+    {
+        UiObjs["btnVideo"].asButton.touchable = b;
+        UiObjs["btnVideo"].asButton.grayed = !b;
+        if (b)
+        {
+            UiTions["t0"].Play();
+        }
+        else
+        {
+            UiTions["t0"].Stop();
+        }
+    }
+    void UpdateTion(string name)
+    {
+        UiTions[name].Play(() => {
+            UpdateTion(name);
+        });
+    }
+    #endregion
+    protected override void OnHide() {
+        base.OnHide();
+    }
+}

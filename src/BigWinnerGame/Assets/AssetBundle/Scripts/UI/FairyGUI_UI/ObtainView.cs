@@ -1,0 +1,192 @@
+using FUIFramework;
+using Util;
+using FairyGUI;
+using UnityEngine;
+using DG.Tweening;
+using FairyGUI.Utils;
+
+public class ObtainView : UiBase
+{
+    float golds;
+    bool isDouble = false;
+    public override string WinName
+    {
+        get { return "ObtainView"; }
+    }
+    public override string PanelName
+    {
+        get
+        {
+            return "MainPanel";
+        }
+    }
+    #region init
+    protected override void OnInit()
+    {
+        base.OnInit();
+        UiObjs["btnClose"].asButton.onClick.Add(OnClose);
+        UiObjs["btnDouble"].asButton.onClick.Add(OnDouble);
+        UiObjs["btnGet"].asButton.onClick.Add(OnGet);
+        var graph = UiObjs["holder"].asGraph;
+        var go = new GoWrapper(Singleton<MyGameManager>.Instance.pool.Spawn("effect_hongbaog2j", Vector3.zero, Quaternion.identity).gameObject);
+        graph.SetNativeObject(go);
+    }
+    void OnGet(EventContext context)
+    {
+        WeChatContral.Instance.PushCoins((int)(golds * 10000), Singleton<MyGameInfo>.Instance.playerLevel, (bool b) =>
+        {
+           
+        });
+        Singleton<UiManager>.Instance.ShowWind("WithdrawView");
+        DoHideAnimation();
+    }
+    void OnDouble(EventContext context)
+    {
+        var str = "";
+        if (Singleton<MyGameInfo>.Instance.currHongbaoType==1)
+        {
+          str = "level_up_hb_double_video";
+
+        }
+        //签到红包
+        if (Singleton<MyGameInfo>.Instance.currHongbaoType == 2)
+        {
+            str = "qd_double_video";
+        }
+        //消除红包
+        if (Singleton<MyGameInfo>.Instance.currHongbaoType == 4)
+        {
+            str = "eliminate_hb_double_video";
+        }
+        if (str.Length>0)
+        {
+
+        
+        Singleton<AdControl>.Instance.ShowRwAd(str, new AndroidControl.Callback (() => {    // 设置视频播放后 action  
+            Singleton<MyGameInfo>.Instance.Golds+= golds;
+            golds += golds;
+            UiObjs["btnDouble"].asButton.visible = false;
+            UiObjs["btnGet"].asButton.visible = true;
+            isDouble = true;
+            Singleton<MyGameInfo>.Instance.haveVideoing = true;
+            Refesh();
+        }), null, null);
+
+        }
+
+    }
+    void OnClose()
+    {
+        if (Singleton<MyGameInfo>.Instance.keys >= 3)
+        {
+            Singleton<UiManager>.Instance.ShowWind("BoxView");
+        }
+        else
+        {
+            if (Singleton<MyGameInfo>.Instance.isWining)
+            {
+                if (!Singleton<UiManager>.Instance.IsOpenWindow("BoxView"))
+                {
+                    Singleton<UiManager>.Instance.ShowWind("WinView");
+                }
+              
+            }
+            
+        }
+        WeChatContral.Instance.PushCoins((int)(golds * 10000), Singleton<MyGameInfo>.Instance.playerLevel, (bool b) =>
+        {
+        });
+        DoHideAnimation();
+    }
+    #endregion
+    #region show UI
+
+    protected override void OnShown()
+    {
+        base.OnShown();
+        golds = Singleton<MyGameInfo>.Instance.currHongbao;
+        UiObjs["btnClose"].asButton.visible = false;
+        if (Singleton<MyGameInfo>.Instance.playerLevel+1==1 || Singleton<MyGameInfo>.Instance.currHongbaoType==3 || Singleton<MyGameInfo>.Instance.haveNewHongbao==0)
+        {
+            UiObjs["btnDouble"].asButton.visible = false;
+            UiObjs["btnGet"].asButton.visible = true;
+            UiObjs["btnClose"].asButton.visible = true;
+            UiObjs["txtTime"].asTextField.text = "";
+            Singleton<MyGameInfo>.Instance.haveNewHongbao = 1;
+
+        }
+        else
+        {
+            UiObjs["btnDouble"].asButton.visible = true;
+            UiObjs["btnGet"].asButton.visible = false;
+            CountDown();
+            Singleton<MyGameManager>.Instance.OnOpenHongbao();
+        }
+        UiObjs["n5"].asTextField.visible = false;
+        
+        AudioController.Play("hongbao");
+        Singleton<MyGameInfo>.Instance.Golds += golds;
+        Refesh();
+        if (Singleton<MyGameInfo>.Instance.haveNewHongbao == 0)
+        {
+            Singleton<MyGameInfo>.Instance.haveNewHongbao = 1;
+        }
+
+    }
+    void CountDown()
+    {
+
+        int temp = 3;
+        DOTween.To(() => temp, (x) => temp = x, 0, 3).SetEase(Ease.Linear).OnUpdate(() => {
+            UiObjs["txtTime"].text = temp.ToString();
+            
+
+        }).OnComplete(()=> {
+            UiObjs["txtTime"].text = "";
+            UiObjs["btnClose"].asButton.visible = true;
+        });
+    }
+    void Refesh()
+    {
+      
+            if (golds >= 1)
+            {
+                UiObjs["groupBig"].asGroup.visible = true;
+                UiObjs["groupMin"].asGroup.visible = false;
+                float tempf = 0;
+                DOTween.To(() => tempf, (x) => tempf = x, golds, 0.5f).OnUpdate(() =>
+                {
+                    UiObjs["txtGet"].asTextField.text = tempf.ToString("F2") + "元已存入";
+                });
+                float tempf2 = Singleton<MyGameInfo>.Instance.Golds - golds;
+                DOTween.To(() => tempf2, (x) => tempf2 = x, Singleton<MyGameInfo>.Instance.Golds, 0.5f).OnUpdate(() =>
+                {
+                    UiObjs["txtHaveGold"].asTextField.text = tempf2.ToString("F2") + "元";
+                });
+            }
+            else
+            {
+                UiObjs["groupBig"].asGroup.visible = false;
+                UiObjs["groupMin"].asGroup.visible = true;
+                float tempf = 0;
+                DOTween.To(() => tempf, (x) => tempf = x, golds, 0.5f).OnUpdate(() =>
+                {
+                    UiObjs["txtGet2"].asTextField.text = tempf.ToString("F2") + "元已存入";
+                });
+                float tempf2 = Singleton<MyGameInfo>.Instance.Golds - golds;
+                DOTween.To(() => tempf2, (x) => tempf2 = x, Singleton<MyGameInfo>.Instance.Golds, 0.5f).OnUpdate(() =>
+                {
+                    UiObjs["txtHaveGold2"].asTextField.text = tempf2.ToString("F2") + "元";
+                });
+            }
+        
+    }
+    #endregion
+    #region hide UI
+    protected override void OnHide() {
+        base.OnHide();
+        isDouble = false;
+
+    }
+    #endregion
+}
