@@ -4,7 +4,6 @@ using FUIFramework;
 using FairyGUI;
 using EasyExcelGenerated;
 using DG.Tweening;
-using AppsFlyerSDK;
 
 public class OpenHongbaoView : UiBase
 {

@@ -5,7 +5,6 @@ using FUIFramework;
 using FairyGUI;
 using EasyExcelGenerated;
 using DG.Tweening;
-using AppsFlyerSDK;
 
 public class SignInView : UiBase
 {

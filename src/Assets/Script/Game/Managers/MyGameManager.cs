@@ -1,4 +1,3 @@
-using Common;
 using DG.Tweening;
 using FUIFramework;
 using PathologicalGames;

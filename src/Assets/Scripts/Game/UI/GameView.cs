@@ -3,7 +3,6 @@ using FairyGUI;
 using UnityEngine;
 using System;
 using DG.Tweening;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>

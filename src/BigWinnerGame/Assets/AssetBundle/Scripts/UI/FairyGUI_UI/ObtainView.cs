@@ -3,7 +3,6 @@ using Util;
 using FairyGUI;
 using UnityEngine;
 using DG.Tweening;
-using FairyGUI.Utils;
 
 public class ObtainView : UiBase
 {

@@ -1,0 +1,22 @@
+namespace Util
+{
+    /// <summary>
+    /// 单例基类，第一次访问时创建
+    /// </summary>
+    public class Singleton<T> where T : new()
+    {
+        private static T instance;
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new T();
+                }
+                return instance;
+            }
+        }
+    }
+}

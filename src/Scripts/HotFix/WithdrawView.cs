@@ -1,0 +1,28 @@
+using FUIFramework;
+using FairyGUI;
+
+/// <summary>
+/// 提现界面：显示余额
+/// </summary>
+public class WithdrawView : UiBase
+{
+    public override string WinName { get { return "WithdrawView"; } }
+    public override string PanelName { get { return "MainPanel"; } }
+
+    protected override void OnInit()
+    {
+        base.OnInit();
+        UiObjs["btnClose"].asButton.onClick.Add(OnClose);
+    }
+
+    private void OnClose(EventContext context)
+    {
+        DoHideAnimation();
+    }
+
+    protected override void OnShown()
+    {
+        base.OnShown();
+        UiObjs["txtGolds"].asTextField.text = MyGameInfo.Instance.Golds.ToString("f2") + "元";
+    }
+}
