@@ -9,8 +9,8 @@ public class MoneyTests
         {
             return;
         }
+        Game.Launch();
         MyGameInfo info = MyGameInfo.Instance;
-        info.OnInit();
         Assert.Equal(8, info.grade);
         (float golds, int grade)[] cases =
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -17,6 +18,9 @@ public static class Sandbox
 {
     static bool inside;
     static string errors = "";
+
+    /// <summary>What the game logged in this test, a line each.</summary>
+    public static readonly List<string> Logged = new List<string>();
 
     public static bool Enter(object test, [CallerMemberName] string method = null)
     {
@@ -47,6 +51,7 @@ public static class Sandbox
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "bigwinner-" + Guid.NewGuid());
         Application.logMessageReceived += (message, stackTrace, logType) =>
         {
+            Logged.Add(message);
             if (logType == LogType.Error || logType == LogType.Exception)
             {
                 errors += message + "\n" + stackTrace + "\n";

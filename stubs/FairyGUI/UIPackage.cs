@@ -69,7 +69,7 @@ namespace FairyGUI
             var groups = new List<(GObject, string)>();
             foreach (string[] t in components[resName])
             {
-                var kv = t.Skip(2).Select(s => s.Split('=')).ToDictionary(s => s[0], s => s[1]);
+                var kv = t.Skip(2).Where(s => s.Contains('=')).Select(s => s.Split('=')).ToDictionary(s => s[0], s => s[1]);
                 if (t[0] == "controller")
                 {
                     com.Controllers.Add(new Controller { name = t[1], pageCount = int.Parse(t[2]) });

@@ -95,7 +95,7 @@ namespace FairyGUI
         public float soundVolume = 1f;
 
         public Vector2 GlobalToLocal(Vector2 pt) => pt;
-        public Vector2 LocalToGlobal(Vector2 pt) => pt;
+        public new Vector2 LocalToGlobal(Vector2 pt) => pt;
 
         // 已显示的窗口再次 Show 只是移到最上层
         public void ShowWindow(Window win)

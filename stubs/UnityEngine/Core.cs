@@ -9,9 +9,15 @@ namespace UnityEngine
     public class Object
     {
         internal static int next;
-        public string name;
+        string objectName;
         internal bool destroyed;
         internal int id = ++next;
+
+        public virtual string name
+        {
+            get { return objectName; }
+            set { objectName = value; }
+        }
 
         public static void Destroy(Object obj, float t = 0f)
         {
@@ -234,6 +240,12 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
+
+        public override string name
+        {
+            get { return gameObject.name; }
+            set { gameObject.name = value; }
+        }
         public string tag => gameObject.tag;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();

@@ -98,16 +98,16 @@ namespace UnityEngine
 
         static object Parse(Type type, string value)
         {
+            if (type != typeof(Vector2) && type != typeof(Vector3))
+            {
+                return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            }
             float[] v = value.Split(',').Select(Number).ToArray();
             if (type == typeof(Vector2))
             {
                 return new Vector2(v[0], v[1]);
             }
-            if (type == typeof(Vector3))
-            {
-                return new Vector3(v[0], v[1], v.Length < 3 ? 1f : v[2]);
-            }
-            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            return new Vector3(v[0], v[1], v.Length < 3 ? 1f : v[2]);
         }
 
         // 组件类型按名字在同一加载上下文的程序集里查找

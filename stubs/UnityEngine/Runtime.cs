@@ -69,7 +69,7 @@ namespace UnityEngine
     {
         public static void Log(object message) => Application.Log(message?.ToString(), "", LogType.Log);
         public static void LogError(object message) => Application.Log(message?.ToString(), "", LogType.Error);
-        public static void LogException(Exception e) => Application.Log(e.GetType().Name + ": " + e.Message, e.StackTrace, LogType.Exception);
+        public static void LogException(Exception e) => Application.Log(e.ToString(), e.StackTrace, LogType.Exception);
     }
 
     // 存在 persistentDataPath 下的一个文件里，每次写入即保存
