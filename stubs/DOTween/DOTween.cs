@@ -188,7 +188,7 @@ namespace DG.Tweening
             {
                 try
                 {
-                    if (t.paused || t.Advance(t.elapsed + dt))
+                    if (!t.paused && t.Advance(t.elapsed + dt))
                     {
                         tweens.Remove(t);
                     }

@@ -134,6 +134,10 @@ public class LevelControll : MonoBehaviour
     /// </summary>
     public List<TileButton> GetGuideTiles()
     {
+        if (guideTiles.Count > 0)
+        {
+            return new List<TileButton>(guideTiles);
+        }
         List<TileButton> free = tiles.Where(t => t.keepTiles.Count == 0).ToList();
         int type = free.GroupBy(t => t.type).OrderByDescending(g => g.Count()).First().Key;
         guideTiles = free.Where(t => t.type == type).Take(3).ToList();
