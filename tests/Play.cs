@@ -8,17 +8,25 @@ using FairyGUI;
 /// </summary>
 public static class Play
 {
-    public static Game Start(int playerLevel)
+    public static Game Home(int playerLevel)
     {
         MyGameInfo.Instance.playerLevel = playerLevel;
         MyGameInfo.Instance.IsFristLogin = 1;
         Game game = Game.Launch();
         game.Do("wait 1.1");
+        return game;
+    }
+
+    public static Game Start(int playerLevel)
+    {
+        Game game = Home(playerLevel);
         game.Do("click btnStart");
         return game;
     }
 
     public static string Windows() => string.Join(",", GRoot.inst.windows.Select(w => w.GetType().Name));
+
+    public static T View<T>() => GRoot.inst.windows.OfType<T>().FirstOrDefault();
 
     public static List<TileButton> Board()
     {

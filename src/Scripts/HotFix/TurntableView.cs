@@ -116,7 +116,7 @@ public class TurntableView : UiBase
             SetGit(b);
             ((GGroup)UiObjs["groupGet"]).visible = true;
             UiObjs["loder1"].asLoader.url = UIPackage.GetItemURL("MainPanel", "prop" + a);
-            UiObjs["loder1"].asLoader.url = UIPackage.GetItemURL("MainPanel", "prop" + b);
+            UiObjs["loder2"].asLoader.url = UIPackage.GetItemURL("MainPanel", "prop" + b);
             
         }
         
@@ -155,7 +155,7 @@ public class TurntableView : UiBase
                 ((GGroup)UiObjs["groupGet"]).visible = true;
            
                 UiObjs["loder1"].asLoader.url = UIPackage.GetItemURL("MainPanel", "prop" + a);
-                UiObjs["loder1"].asLoader.url = UIPackage.GetItemURL("MainPanel", "prop" + b);
+                UiObjs["loder2"].asLoader.url = UIPackage.GetItemURL("MainPanel", "prop" + b);
             }
 
             MyGameInfo.Instance.TurntableNum += 1;
