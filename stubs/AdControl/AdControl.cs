@@ -30,14 +30,12 @@ public class AdControl
     public void ShowIntAd(string id, AndroidControl.Callback onClose = null, AndroidControl.Callback onFail = null)
     {
         Debug.Log("AdControl.ShowIntAd " + id);
-        onClose?.Invoke();
     }
 
     public void ShowRwAd(string id, AndroidControl.Callback onSuccess, AndroidControl.Callback onFail = null, AndroidControl.Callback onClose = null)
     {
         Debug.Log("AdControl.ShowRwAd " + id);
         onSuccess?.Invoke();
-        onClose?.Invoke();
     }
 
     public void ShowBanner()

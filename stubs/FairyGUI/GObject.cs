@@ -194,12 +194,6 @@ namespace FairyGUI
     public class GLoader : GObject
     {
         public string url;
-
-        public override string icon
-        {
-            get { return url; }
-            set { url = value; }
-        }
     }
 
     public class GGraph : GObject
