@@ -31,7 +31,7 @@ public class SideTests
             {
                 Assert.Contains("txtTimes=\"00:", said);
                 game.Do("wait 10");
-                said = game.Do("click btnLucky");
+                game.Do("click btnLucky");
             }
             Assert.Equal(spin > 1, Sandbox.Logged.Contains("AdControl.ShowRwAd lucky_zp_video"));
             string state = game.Do("wait 5");
@@ -44,10 +44,13 @@ public class SideTests
                 Assert.Contains("txtGit=\"点击领取神秘礼物！\" btnGetGit", state);
                 game.Do("click btnGetGit");
                 Assert.Equal(0, MyGameInfo.Instance.TurntableNum);
-                Assert.True(Play.Windows().EndsWith("ObtainView") || view.UiObjs["groupGet"].visible);
                 if (Play.Windows().EndsWith("ObtainView"))
                 {
                     game.Do("click btnClose");
+                }
+                else
+                {
+                    Assert.True(view.UiObjs["groupGet"].visible);
                 }
             }
             game.Do("click btnGet");

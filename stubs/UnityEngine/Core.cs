@@ -36,7 +36,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             GameObject source = original as GameObject ?? ((Component)(object)original).gameObject;
-            GameObject copy = source.Clone(false);
+            GameObject copy = source.Clone();
             copy.name = source.name + "(Clone)";
             copy.transform.SetParent(parent, false);
             if (parent == null)
@@ -210,7 +210,7 @@ namespace UnityEngine
             }
         }
 
-        internal GameObject Clone(bool scene)
+        internal GameObject Clone()
         {
             GameObject copy = new GameObject(name, false) { tag = tag, layer = layer, activeSelf = activeSelf };
             Transform t = copy.transform;
@@ -229,7 +229,7 @@ namespace UnityEngine
             }
             foreach (Transform child in transform.children)
             {
-                child.gameObject.Clone(scene).transform.SetParent(t, false);
+                child.gameObject.Clone().transform.SetParent(t, false);
             }
             return copy;
         }

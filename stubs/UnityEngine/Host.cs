@@ -187,13 +187,14 @@ namespace UnityEngine
         static void Triggers()
         {
             List<BoxCollider2D> all = Colliders();
+            var boxes = all.Select(Box).ToList();
             var now = new Dictionary<(int, int), (Collider2D, Collider2D)>();
             for (int i = 0; i < all.Count; i++)
             {
-                var a = Box(all[i]);
+                var a = boxes[i];
                 for (int j = i + 1; j < all.Count; j++)
                 {
-                    var b = Box(all[j]);
+                    var b = boxes[j];
                     if (a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y)
                     {
                         now[(Math.Min(all[i].id, all[j].id), Math.Max(all[i].id, all[j].id))] = (all[i], all[j]);

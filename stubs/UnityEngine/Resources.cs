@@ -63,7 +63,7 @@ namespace UnityEngine
                 int depth = (line.Length - line.TrimStart().Length) / 2;
                 string[] parts = line.Trim().Split(" | ");
                 string[] head = parts[0].Split(' ');
-                GameObject go = head[0].StartsWith("@") ? LoadPrefab(head[0].Substring(1)).Clone(false) : new GameObject(head[0], false);
+                GameObject go = head[0].StartsWith("@") ? LoadPrefab(head[0].Substring(1)).Clone() : new GameObject(head[0], false);
                 float[] pos = head.Skip(1).TakeWhile(t => !t.Contains('=')).Select(Number).ToArray();
                 go.transform.localPosition = new Vector3(pos.ElementAtOrDefault(0), pos.ElementAtOrDefault(1), pos.ElementAtOrDefault(2));
                 foreach (string[] kv in head.Skip(1).Where(t => t.Contains('=')).Select(t => t.Split('=')))
