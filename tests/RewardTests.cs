@@ -61,7 +61,7 @@ public class RewardTests
         state = game.Do("click btnGet");
         Assert.Contains("[WithdrawView] txtGolds=\"" + MyGameInfo.Instance.Golds.ToString("f2") + "元\" btnClose", state);
         game.Do("click btnClose");
-        Assert.Equal("", Play.Windows());
+        Assert.Equal("WinView", Play.Windows());
     }
 
     [Fact]
@@ -82,6 +82,11 @@ public class RewardTests
         game.Do("click btnOpen");
         Assert.Contains("AdControl.ShowRwAd eliminate_hb_video", Sandbox.Logged);
         Assert.Equal("GameView,ObtainView", Play.Windows());
+        game.Do("click btnClose");
+        game.Do("click btnWithdraw");
+        game.Do("click btnClose");
+        game.Tap(order[3]);
+        Assert.Equal(order[3].type.ToString(), Play.Bar(game));
     }
 
     [Fact]

@@ -17,6 +17,18 @@ public class WithdrawView : UiBase
 
     private void OnClose(EventContext context)
     {
+        TileButton.CanTouch = true;
+        if (MyGameInfo.Instance.isWining)
+        {
+            if (MyGameInfo.Instance.keys >= 3)
+            {
+                UiManager.Instance.ShowWind("BoxView");
+            }
+            else
+            {
+                UiManager.Instance.ShowWind("WinView");
+            }
+        }
         DoHideAnimation();
     }
 
