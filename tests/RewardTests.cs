@@ -120,12 +120,16 @@ public class RewardTests
         Assert.Equal(sum, MyGameInfo.Instance.currHongbao, 2);
         game.Do("click btnClose");
         UiManager.Instance.ShowWind("BoxView");
-        game.Do("item listBox 4");
+        Assert.DoesNotContain("btnGetThree", game.Do("click btnGetThree"));
         Assert.Contains("AdControl.ShowRwAd box_video", Sandbox.Logged);
-        Assert.Equal(2, MyGameInfo.Instance.keys);
+        Assert.Equal(3, MyGameInfo.Instance.keys);
+        game.Do("item listBox 4");
         game.Do("item listBox 5");
         game.Do("item listBox 6");
         game.Do("click btnClose");
+        game.Do("item listBox 7");
+        Assert.Equal(2, MyGameInfo.Instance.keys);
+        Assert.True(boxes.GetChildAt(7).asCom.GetChild("txtGold").internalVisible);
         game.Do("wait 3");
         game.Do("click btnNo");
         Assert.Equal("MainView", Play.Windows());

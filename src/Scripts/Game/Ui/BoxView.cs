@@ -25,6 +25,7 @@ public class BoxView : UiBase
         pool = MyGameManager.Instance.pool;
         UiObjs["btnNo"].asButton.onClick.Add(OnNo);
         UiObjs["btnDouble"].asButton.onClick.Add(OnDouble);
+        UiObjs["btnGetThree"].asButton.onClick.Add(OnThree);
         list = UiObjs["listBox"].asList;
         list.itemRenderer = OnItemRenderer;
         list.onClickItem.Add(OnClickBox);
