@@ -46,6 +46,9 @@ public class PlayTests
         Assert.Equal("GameView", Play.Windows());
         Assert.Contains("txtLevel=\"关卡3\"", state);
         Assert.Equal(21, Play.Board().Count);
+        MyGameManager.Instance.GoToLevel(150);
+        game.Do("wait 1");
+        Assert.Equal(30, Play.Board().Count(t => t.type > 0));
     }
 
     [Fact]

@@ -63,6 +63,9 @@ namespace UnityEngine
                 int depth = (line.Length - line.TrimStart().Length) / 2;
                 string[] parts = line.Trim().Split(" | ");
                 string[] head = parts[0].Split(' ');
+                // "@" 路径可以含空格（如 "Prefabs/Level 1/level5"）：到第一个数字或 "键=值" 为止
+                int n = head[0].StartsWith("@") ? 1 + head.Skip(1).TakeWhile(t => !t.Contains('=') && !float.TryParse(t, NumberStyles.Float, CultureInfo.InvariantCulture, out _)).Count() : 1;
+                head = head.Skip(n).Prepend(string.Join(" ", head.Take(n))).ToArray();
                 GameObject go = head[0].StartsWith("@") ? LoadPrefab(head[0].Substring(1)).Clone() : new GameObject(head[0], false);
                 float[] pos = head.Skip(1).TakeWhile(t => !t.Contains('=')).Select(Number).ToArray();
                 go.transform.localPosition = new Vector3(pos.ElementAtOrDefault(0), pos.ElementAtOrDefault(1), pos.ElementAtOrDefault(2));
