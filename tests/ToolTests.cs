@@ -119,6 +119,10 @@ public class ToolTests
         Assert.Equal(18, Play.Board().Count);
         Assert.Contains("proTime=300/300 star1 star2 star3 btnPause", state);
         Assert.DoesNotContain("btnGoOn", state);
+        Assert.All(Play.Board(), t => Assert.DoesNotContain(t.allKeepTiles, k => k == null));
+        order = Play.DealTriples();
+        order.Take(3).ToList().ForEach(t => game.Tap(t));
+        Assert.True(order[3].GetComponent<BoxCollider2D>().enabled);
         game.Do("click btnPause");
         game.Do("click btnHome");
         Assert.Equal("MainView", Play.Windows());

@@ -25,11 +25,16 @@ namespace UnityEngine
             t.gameObject.inScene = true;
         }
 
-        // 一帧：Start、触发器、输入、Update、协程、延迟销毁
+        // 一帧：到期的销毁（与 Unity 一样在下一帧之前完成）、Start、触发器、输入、Update、协程
         public static void Frame()
         {
             Time.frameCount++;
             Time.time += Time.deltaTime;
+            foreach (var d in destroys.Where(d => d.due <= Time.time).ToArray())
+            {
+                destroys.Remove(d);
+                DestroyNow(d.obj);
+            }
             foreach (MonoBehaviour mb in Running<MonoBehaviour>().Where(m => !m.started && m.enabled))
             {
                 mb.started = true;
@@ -50,11 +55,6 @@ namespace UnityEngine
                 {
                     coroutines.Remove((owner, c));
                 }
-            }
-            foreach (var d in destroys.Where(d => d.due <= Time.time).ToArray())
-            {
-                destroys.Remove(d);
-                DestroyNow(d.obj);
             }
             Input.keys.Clear();
         }
