@@ -39,14 +39,14 @@ public class Game
         string said = null;
         switch (words.FirstOrDefault())
         {
-            case "click":
+            case "click" when words.Length > 1:
                 said = GRoot.inst.Click(words[1]);
                 break;
-            case "item":
-                said = GRoot.inst.ClickItem(words[1], int.Parse(words[2]));
+            case "item" when int.TryParse(words.ElementAtOrDefault(2), out int item):
+                said = GRoot.inst.ClickItem(words[1], item);
                 break;
-            case "tile":
-                TileButton tile = Board().FirstOrDefault(t => t.defultOrder == int.Parse(words[1]));
+            case "tile" when int.TryParse(words.ElementAtOrDefault(1), out int order):
+                TileButton tile = Board().FirstOrDefault(t => t.defultOrder == order);
                 if (tile == null)
                 {
                     said = "no tile " + words[1] + " on the board";
@@ -61,8 +61,8 @@ public class Game
             case "foreground":
                 Host.Pause(words[0] == "background");
                 break;
-            case "wait":
-                Host.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+            case "wait" when float.TryParse(words.ElementAtOrDefault(1), NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds):
+                Host.Run(seconds);
                 return State();
             default:
                 return "commands: click NAME, item LIST N, tile N, key escape, background, foreground, wait SECONDS, quit";

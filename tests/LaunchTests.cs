@@ -24,6 +24,7 @@ public class LaunchTests
         Assert.Contains("txtLevel=\"关卡1\"", state);
         Assert.Equal(9, MyGameManager.Instance.levelControll.GetComponentsInChildren<TileButton>().Length);
         Assert.Equal(1, MyGameInfo.Instance.IsFristLogin);
+        Assert.Equal(8, MyGameInfo.Instance.grade);
     }
 
     [Fact]
@@ -35,6 +36,7 @@ public class LaunchTests
         }
         MyGameInfo.Instance.playerLevel = 3;
         MyGameInfo.Instance.IsFristLogin = 1;
+        MyGameInfo.Instance.Golds = 99.5f;
         Game game = Game.Launch();
         string state = game.Do("wait 1.1");
         Assert.Equal("MainView", Windows());

@@ -9,9 +9,12 @@ public class MoneyTests
         {
             return;
         }
-        Game.Launch();
         MyGameInfo info = MyGameInfo.Instance;
-        Assert.Equal(8, info.grade);
+        info.IsFristLogin = 1;
+        info.Golds = 90f;
+        Game.Launch();
+        Assert.Equal(90f, info.Golds);
+        Assert.Equal(4, info.grade);
         (float golds, int grade)[] cases =
         {
             (0f, 1), (75.4f, 1), (75.5f, 2), (81.9f, 2), (82f, 3), (86.4f, 3), (86.5f, 4), (90.9f, 4),

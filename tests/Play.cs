@@ -12,6 +12,7 @@ public static class Play
     {
         MyGameInfo.Instance.playerLevel = playerLevel;
         MyGameInfo.Instance.IsFristLogin = 1;
+        MyGameInfo.Instance.Golds = 99.5f;
         Game game = Game.Launch();
         game.Do("wait 1.1");
         return game;

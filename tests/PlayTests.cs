@@ -49,6 +49,9 @@ public class PlayTests
         MyGameManager.Instance.GoToLevel(150);
         game.Do("wait 1");
         Assert.Equal(30, Play.Board().Count(t => t.type > 0));
+        Play.DealTriples().ForEach(t => game.Tap(t));
+        game.Do("wait 1");
+        Assert.Equal(2, Sandbox.Logged.Count(l => l.StartsWith("WeChatContral.PushCoins")));
     }
 
     [Fact]

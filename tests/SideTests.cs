@@ -21,6 +21,10 @@ public class SideTests
             return;
         }
         Game game = Play.Home(3);
+        for (int id = 3; id <= 10; id++)
+        {
+            MyGameInfo.Instance.GetTurntableConfig(id).CountDown = 20;
+        }
         UiManager.Instance.ShowWind("TurntableView");
         TurntableView view = Play.View<TurntableView>();
         for (int spin = 1; spin <= 10; spin++)
@@ -29,8 +33,8 @@ public class SideTests
             string said = game.Do("click btnLucky");
             if (said.StartsWith("btnLucky is not touchable"))
             {
-                Assert.Contains("txtTimes=\"00:", said);
-                game.Do("wait 10");
+                Assert.Contains("txtTimes=\"00:1", said);
+                game.Do("wait 20");
                 game.Do("click btnLucky");
             }
             Assert.Equal(spin > 1, Sandbox.Logged.Contains("AdControl.ShowRwAd lucky_zp_video"));
@@ -174,16 +178,16 @@ public class SideTests
         Assert.InRange(coins.Count, 3, 6);
         Assert.All(coins, c => Assert.Equal("icon", c.name));
         game.Do("wait 3");
-        coins = Children(view.contentPane).ToList();
-        Assert.InRange(coins.Count, 8, 11);
-        Assert.All(coins, c => Assert.False(c.visible));
-        Assert.All(coins, c => Assert.Equal(new Vector2(500, 100), c.xy));
+        Assert.Empty(Children(view.contentPane));
         view.Hide();
         Assert.False(UiManager.Instance.IsOpenWindow("ExampleView"));
 
         Vector3 world = FGUIUtil.StagePosFairyGuiToWorld(FGUIUtil.WorldToUIPos(new Vector3(1.5f, -2f)));
         Assert.Equal(new Vector2(1.5f, -2f), (Vector2)world);
         Assert.Equal(new Vector2(540, 960), FGUIUtil.WorldToUIPos(Vector3.zero));
+        GComponent box = new GComponent { xy = new Vector2(10, 20) };
+        GObject inner = box.AddChild(new GComponent { xy = new Vector2(1, 2), size = new Vector2(40, 60) });
+        Assert.Equal(new Vector2(31, 52), (Vector2)FGUIUtil.FGUIGetGlobalPosByChildObj(inner));
 
         RectTransform wheel = new GameObject("wheel", typeof(RectTransform)).GetComponent<RectTransform>();
         wheel.sizeDelta = new Vector2(200, 200);
@@ -198,5 +202,12 @@ public class SideTests
         game.Do("wait 2.1");
         Assert.True(done);
         Assert.Equal(1920f, wheel.localEulerAngles.z, 3);
+        for (int spin = 0; spin < 12; spin++)
+        {
+            int cell = wheel.StartTurn(0f, 0.1f, false, 0);
+            game.Do("wait 0.2");
+            Assert.Equal(-300f, wheel.GetChild(5).localEulerAngles.z);
+            Assert.InRange(Math.Abs((wheel.GetChild(cell).eulerAngles.z % 360 + 540) % 360 - 180), 0f, 30f);
+        }
     }
 }

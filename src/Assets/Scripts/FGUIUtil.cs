@@ -22,7 +22,7 @@ public static class FGUIUtil
         Vector2 final = isCenter ? new Vector2(obj.size.x / 2f, obj.size.y / 2f) : Vector2.zero;
         if (obj.parent != null)
         {
-            while (obj.parent != GRoot.inst)
+            while (obj != GRoot.inst && obj.parent != null)
             {
                 final += obj.xy;
                 if (obj.pivotAsAnchor)

@@ -59,7 +59,10 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         {
             UpdateDividendDate();
         }
-        Golds = 99.5f;
+        if (IsFristLogin == 0)
+        {
+            Golds = 99.5f;
+        }
         if (isChannel)
         {
             playerLevel2 = 150;

@@ -210,7 +210,7 @@ public class TurntableView : UiBase
             ((GButton)UiObjs["btnLucky"]).touchable = false;
             ((GButton)UiObjs["btnLucky"]).grayed = true;
             ((GImage)UiObjs["imgVideo"]).visible = false;
-            time = 10 - (int)t.TotalSeconds;
+            time = config.CountDown - (int)t.TotalSeconds;
             int minutes = 0,seconds = 0;
             DOTween.To(() => time, x => time = x, 0, time).SetEase(Ease.Linear).OnUpdate(() =>
             {

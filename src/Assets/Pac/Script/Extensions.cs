@@ -55,7 +55,7 @@ public static class Extensions
                 Debug.Log(image.GetComponent<RectTransform>().anchoredPosition.magnitude);
             }
             image.preserveAspect = true;
-            image.transform.eulerAngles = new Vector3(0, 0, -i * 60);
+            image.transform.localEulerAngles = new Vector3(0, 0, -i * 60);
         }
 
         targetAngle = 0;
@@ -77,7 +77,7 @@ public static class Extensions
         }
         else
         {
-            return randomUnit / 60;
+            return (randomUnit + 30) / 60 % 6;
         }
     }
 }

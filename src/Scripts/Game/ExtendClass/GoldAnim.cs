@@ -35,6 +35,7 @@ public static class GoldAnim
         image.TweenMove(new Vector2(ranD * GetOneOrMinusOne(random), (50 - ranD) * GetOneOrMinusOne(random)) + starPos, 1).SetEase(EaseType.BackOut).OnComplete(delegate () {
             image.TweenMove(endPos, 1).SetEase(EaseType.BackIn).OnComplete(delegate () {
                 image.visible = false;
+                obj.RemoveChild(image);
             });
         });
     }

@@ -199,7 +199,7 @@ public class BoxView : UiBase
         base.OnHide();
         for (int i = 0; i < effects.Count; i++)
         {
-            GameObject.Destroy(effects[i].gameObject);
+            pool.Despawn(effects[i], 0);
         }
     }
 

@@ -757,6 +757,8 @@ public class GameView : FUIFramework.UiBase
         base.OnHide();
 
         MyGameManager.Instance.ClickStart -= Instance_ClickStart;
+        MyGameManager.Instance.OnWin -= Instance_OnWin;
+        MyGameManager.Instance.OnFail -= Instance_OnFail;
         MyGameInfo.Instance.UpdataPig -= Instance_UpdataPig;
         MyGameManager.Instance.OnClickTile -= Instance_OnClickTile;
         MyGameInfo.Instance.UpdataGolds -= Instance_UpdataGolds;
