@@ -34,11 +34,8 @@ public class LaunchTests
         {
             return;
         }
-        MyGameInfo.Instance.playerLevel = 3;
-        MyGameInfo.Instance.IsFristLogin = 1;
-        MyGameInfo.Instance.Golds = 99.5f;
-        Game game = Game.Launch();
-        string state = game.Do("wait 1.1");
+        Game game = Play.Home(3);
+        string state = game.State();
         Assert.Equal("MainView", Windows());
         Assert.Contains("[MainView] txtLevel=\"4\" btnStart", state);
         Assert.Contains("AdControl.ShowSplash", Sandbox.Logged);
