@@ -33,9 +33,9 @@ public class LevelsView : UiBase
     private void OnItemRenderer(int index, GObject item)
     {
         
-        var stars = Singleton<MyGameInfo>.Instance.GetLevelStar(index + 1);
+        var stars = MyGameInfo.Instance.GetLevelStar(index + 1);
         item.asCom.GetChild("txtLevel").asTextField.text = (index + 1).ToString();
-            if (index>Singleton<MyGameInfo>.Instance.playerLevel2)
+            if (index>MyGameInfo.Instance.playerLevel2)
             {
                 item.asCom.GetChild("n0").asImage.grayed = true;
             }
@@ -62,11 +62,11 @@ public class LevelsView : UiBase
     {
         var itemCom = (GComponent)context.data;
         var index = list.GetChildIndex(itemCom);
-        if (index>Singleton<MyGameInfo>.Instance.playerLevel2)
+        if (index>MyGameInfo.Instance.playerLevel2)
         {
             return;
         }
-        Singleton<MyGameManager>.Instance.GoToLevel(index + 1);
+        MyGameManager.Instance.GoToLevel(index + 1);
         DoHideAnimation();
     }
 
@@ -82,16 +82,16 @@ public class LevelsView : UiBase
 
     private void OnBack(EventContext context)
     {
-        Singleton<UiManager>.Instance.ShowWind("MainView");
+        UiManager.Instance.ShowWind("MainView");
         DoHideAnimation();
     }
     protected override void OnShown()
     {
         base.OnShown();
-        list.numItems = Singleton<MyGameInfo>.Instance.maxLevel;
+        list.numItems = MyGameInfo.Instance.maxLevel;
         UiObjs["btnLastSection"].asButton.grayed = true;
         UiObjs["btnNextSection"].asButton.grayed = true;
-        UiObjs["txtStars"].asTextField.text = Singleton<MyGameInfo>.Instance.AllGetStars + "/" + Singleton<MyGameInfo>.Instance.maxLevel * 3;
+        UiObjs["txtStars"].asTextField.text = MyGameInfo.Instance.AllGetStars + "/" + MyGameInfo.Instance.maxLevel * 3;
 
     }
     #endregion

@@ -31,7 +31,7 @@ public class LoadingView : UiBase
     {
         base.OnShown();
         UiObjs["proLoading"].asProgress.TweenValue(100, 1f).OnComplete(()=> {
-            Singleton<UiManager>.Instance.ShowWind("MainView");
+            UiManager.Instance.ShowWind("MainView");
             DoHideAnimation();
         });
     }

@@ -44,8 +44,8 @@ public class MainView : UiBase
         });
         UiCtrls["c1"].selectedIndex = 1;
 
-        Singleton<MyGameManager>.Instance.HindBG();
-        if (Singleton<MyGameInfo>.Instance.isChannel)
+        MyGameManager.Instance.HindBG();
+        if (MyGameInfo.Instance.isChannel)
         {
             UiObjs["btnLevel"].asButton.onClick.Add(OnLevel);
             UiObjs["btnLevel"].asButton.touchable = true;
@@ -54,41 +54,41 @@ public class MainView : UiBase
     }
     private void OnSigin(EventContext context)
     {
-        Singleton<UiManager>.Instance.ShowWind("SignInView");
-        Singleton<AdControl>.Instance.SendEvent("sign_u", Singleton<MyGameInfo>.Instance.currLevel.ToString());
-        if (!Singleton<MyGameInfo>.Instance.IsClick(11111))
+        UiManager.Instance.ShowWind("SignInView");
+        AdControl.Instance.SendEvent("sign_u", MyGameInfo.Instance.currLevel.ToString());
+        if (!MyGameInfo.Instance.IsClick(11111))
         {
-            Singleton<AdControl>.Instance.SendEvent("sign_p", Singleton<MyGameInfo>.Instance.currLevel.ToString());
+            AdControl.Instance.SendEvent("sign_p", MyGameInfo.Instance.currLevel.ToString());
         }
       
     }
     private void OnTurntable(EventContext context)
     {
-        Singleton<UiManager>.Instance.ShowWind("TurntableView");
-        Singleton<AdControl>.Instance.SendEvent("drawp", Singleton<MyGameInfo>.Instance.currLevel.ToString());
-        if (!Singleton<MyGameInfo>.Instance.IsClick(22222))
+        UiManager.Instance.ShowWind("TurntableView");
+        AdControl.Instance.SendEvent("drawp", MyGameInfo.Instance.currLevel.ToString());
+        if (!MyGameInfo.Instance.IsClick(22222))
         {
-            Singleton<AdControl>.Instance.SendEvent("drawu", Singleton<MyGameInfo>.Instance.currLevel.ToString());
+            AdControl.Instance.SendEvent("drawu", MyGameInfo.Instance.currLevel.ToString());
         }
     }
     private void OnWthdraw(EventContext context)
     {
-        Singleton<UiManager>.Instance.ShowWind("WithdrawView");
-        Singleton<AdControl>.Instance.SendEvent("task_clicku", Singleton<MyGameInfo>.Instance.currLevel.ToString());
-        if (!Singleton<MyGameInfo>.Instance.IsClick(33333))
+        UiManager.Instance.ShowWind("WithdrawView");
+        AdControl.Instance.SendEvent("task_clicku", MyGameInfo.Instance.currLevel.ToString());
+        if (!MyGameInfo.Instance.IsClick(33333))
         {
-            Singleton<AdControl>.Instance.SendEvent("task_clickp", Singleton<MyGameInfo>.Instance.currLevel.ToString());
+            AdControl.Instance.SendEvent("task_clickp", MyGameInfo.Instance.currLevel.ToString());
         }
         
     }
     void OnStart()
     {
-        Singleton<MyGameManager>.Instance.StartGame();
+        MyGameManager.Instance.StartGame();
         DoHideAnimation();
     }
     void OnLevel(EventContext context)
     {
-        Singleton<UiManager>.Instance.ShowWind("LevelsView");
+        UiManager.Instance.ShowWind("LevelsView");
         DoHideAnimation();
     }
     #endregion
@@ -97,23 +97,23 @@ public class MainView : UiBase
     protected override void OnShown()
     {
         base.OnShown();
-        if (Singleton<MyGameInfo>.Instance.isChannel)
+        if (MyGameInfo.Instance.isChannel)
         {
             UiObjs["txtGolds"].asTextField.text = "";
         }
         else
         {
-            UiObjs["txtGolds"].asTextField.text = Singleton<MyGameInfo>.Instance.Golds.ToString("f2")+"元";
+            UiObjs["txtGolds"].asTextField.text = MyGameInfo.Instance.Golds.ToString("f2")+"元";
         }
 
-        Singleton<MyGameInfo>.Instance.UpdataGolds+= Instance_UpdataGolds;
-        UiObjs["txtLevel"].asTextField.text = (Singleton<MyGameInfo>.Instance.playerLevel+1).ToString();
+        MyGameInfo.Instance.UpdataGolds+= Instance_UpdataGolds;
+        UiObjs["txtLevel"].asTextField.text = (MyGameInfo.Instance.playerLevel+1).ToString();
 
-        Singleton<MyGameInfo>.Instance.LoginData = (Singleton<MyGameInfo>.Instance.today).ToString();
+        MyGameInfo.Instance.LoginData = MyGameInfo.Instance.today.ToString();
 
-        Singleton<MyGameInfo>.Instance.UpdataHint += Instance_UpdataHint;
-        UiObjs["imgHint1"].asImage.visible = !Singleton<MyGameInfo>.Instance.IsOneDay(Singleton<MyGameInfo>.Instance.today, Convert.ToDateTime(Singleton<MyGameInfo>.Instance.SignData));
-        if (Singleton<MyGameInfo>.Instance.LuckyTimes<10)
+        MyGameInfo.Instance.UpdataHint += Instance_UpdataHint;
+        UiObjs["imgHint1"].asImage.visible = !MyGameInfo.Instance.IsOneDay(MyGameInfo.Instance.today, Convert.ToDateTime(MyGameInfo.Instance.SignData));
+        if (MyGameInfo.Instance.LuckyTimes<10)
         {
             UiObjs["imgHint2"].asImage.visible = true;
         }
@@ -121,12 +121,12 @@ public class MainView : UiBase
         {
             UiObjs["imgHint2"].asImage.visible = false;
         }
-        if (Singleton<MyGameInfo>.Instance.playerLevel+1==1)
+        if (MyGameInfo.Instance.playerLevel+1==1)
         {
             OnStart();
         }
 
-        if (Singleton<MyGameInfo>.Instance.grade>= 8)
+        if (MyGameInfo.Instance.grade>= 8)
         {
             UiObjs["btnSign"].asButton.visible = false;
             UiObjs["btnTurntable"].asButton.visible = false;
@@ -140,29 +140,29 @@ public class MainView : UiBase
             UiObjs["txtGolds"].asTextField.text = "";
             return;
         }
-        if (!Singleton<MyGameInfo>.Instance.IsOneDay(Singleton<MyGameInfo>.Instance.today, Convert.ToDateTime(Singleton<MyGameInfo>.Instance.SignData)))
+        if (!MyGameInfo.Instance.IsOneDay(MyGameInfo.Instance.today, Convert.ToDateTime(MyGameInfo.Instance.SignData)))
         {
-            if (Singleton<MyGameInfo>.Instance.playerLevel + 1 != 1)
+            if (MyGameInfo.Instance.playerLevel + 1 != 1)
             {
-                Singleton<UiManager>.Instance.ShowWind("SignInView");
+                UiManager.Instance.ShowWind("SignInView");
             }
             //第二关弹签到
-            if (Singleton<MyGameInfo>.Instance.playerLevel + 1 == 2)
+            if (MyGameInfo.Instance.playerLevel + 1 == 2)
             {
-                Singleton<UiManager>.Instance.ShowWind("SignInView");
+                UiManager.Instance.ShowWind("SignInView");
             }
 
         }
-        if (Singleton<MyGameInfo>.Instance.playerLevel!= 0 && Singleton<MyGameInfo>.Instance.haveNewHongbao==0)
+        if (MyGameInfo.Instance.playerLevel!= 0 && MyGameInfo.Instance.haveNewHongbao==0)
         {
-            Singleton<UiManager>.Instance.ShowWind("OpenHongbaoView");
+            UiManager.Instance.ShowWind("OpenHongbaoView");
         }
 
     }
 
     private void Instance_UpdataHint()
     {
-        if (Singleton<MyGameInfo>.Instance.LuckyTimes < 10)
+        if (MyGameInfo.Instance.LuckyTimes < 10)
         {
             UiObjs["imgHint2"].asImage.visible = true;
         }
@@ -170,17 +170,17 @@ public class MainView : UiBase
         {
             UiObjs["imgHint2"].asImage.visible = false;
         }
-        UiObjs["imgHint1"].asImage.visible= !Singleton<MyGameInfo>.Instance.IsOneDay(Singleton<MyGameInfo>.Instance.today, Convert.ToDateTime(Singleton<MyGameInfo>.Instance.SignData));
+        UiObjs["imgHint1"].asImage.visible= !MyGameInfo.Instance.IsOneDay(MyGameInfo.Instance.today, Convert.ToDateTime(MyGameInfo.Instance.SignData));
     }
 
     private void Instance_UpdataGolds()
     {
-        UiObjs["txtGolds"].asTextField.text = Singleton<MyGameInfo>.Instance.Golds.ToString("f2") + "元";
+        UiObjs["txtGolds"].asTextField.text = MyGameInfo.Instance.Golds.ToString("f2") + "元";
     }
     #endregion
     protected override void OnHide() {
         base.OnHide();
-        Singleton<MyGameInfo>.Instance.UpdataGolds -= Instance_UpdataGolds;
-        Singleton<MyGameInfo>.Instance.UpdataHint -= Instance_UpdataHint;
+        MyGameInfo.Instance.UpdataGolds -= Instance_UpdataGolds;
+        MyGameInfo.Instance.UpdataHint -= Instance_UpdataHint;
     }
 }

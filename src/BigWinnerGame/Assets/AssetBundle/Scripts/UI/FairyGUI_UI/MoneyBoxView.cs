@@ -26,7 +26,7 @@ public class MoneyBoxView : UiBase
         UiObjs["btnNo"].asButton.onClick.Add(OnClose);
 
         var graph = UiObjs["holder"].asGraph;
-        var go = new GoWrapper(Singleton<MyGameManager>.Instance.pool.Spawn("effect_hongbao",  Vector3.zero, Quaternion.identity).gameObject);
+        var go = new GoWrapper(MyGameManager.Instance.pool.Spawn("effect_hongbao",  Vector3.zero, Quaternion.identity).gameObject);
         graph.SetNativeObject(go);
     }
     void OnClose(EventContext context)
@@ -37,15 +37,15 @@ public class MoneyBoxView : UiBase
     void OnVideo(EventContext context)
     {
        
-        Singleton<AdControl>.Instance.ShowRwAd("cqg_video", new AndroidControl.Callback(() => { 
+        AdControl.Instance.ShowRwAd("cqg_video", () => { 
         // 设置视频播放后 action  
-        Singleton<MyGameInfo>.Instance.PigVideo += 1;
+        MyGameInfo.Instance.PigVideo += 1;
         UiObjs["btnVideo"].asButton.touchable = true;
 
-            if (Singleton<MyGameInfo>.Instance.PigVideo >= 3)
+            if (MyGameInfo.Instance.PigVideo >= 3)
             {
-                var give = Singleton<MyGameInfo>.Instance.GetHongbao();
-                if (Singleton<MyGameInfo>.Instance.PigProgress>=100)
+                var give = MyGameInfo.Instance.GetHongbao();
+                if (MyGameInfo.Instance.PigProgress>=100)
                 {
                     give = give * 3;
                 }
@@ -54,24 +54,24 @@ public class MoneyBoxView : UiBase
                     give = Mathf.Floor(give * 2.4f * 100) / 100;
                 }
 
-                    Singleton<MyGameInfo>.Instance.currHongbao = give;
-                Singleton<MyGameInfo>.Instance.PigVideo = 0;
-                Singleton<MyGameInfo>.Instance.PigProgress = 0;
-                UiObjs["proMoney"].asProgress.value = Singleton<MyGameInfo>.Instance.PigProgress;
+                    MyGameInfo.Instance.currHongbao = give;
+                MyGameInfo.Instance.PigVideo = 0;
+                MyGameInfo.Instance.PigProgress = 0;
+                UiObjs["proMoney"].asProgress.value = MyGameInfo.Instance.PigProgress;
                 SetButtonNum(0);
-                Singleton<MyGameInfo>.Instance.currHongbaoType = 3;
-                Singleton<UiManager>.Instance.ShowWind("ObtainView");
+                MyGameInfo.Instance.currHongbaoType = 3;
+                UiManager.Instance.ShowWind("ObtainView");
                 Check();
-                SetButtonNum(Singleton<MyGameInfo>.Instance.PigVideo);
+                SetButtonNum(MyGameInfo.Instance.PigVideo);
                 SetVideoButton(false);
             }
             else
             {
-                SetButtonNum(Singleton<MyGameInfo>.Instance.PigVideo);
+                SetButtonNum(MyGameInfo.Instance.PigVideo);
             }
             
             
-        }), null, null);
+        }, null, null);
     }
     void SetButtonNum(int n)
     {
@@ -84,13 +84,13 @@ public class MoneyBoxView : UiBase
     {
         base.OnShown();
         Check();
-        UiObjs["proMoney"].asProgress.value = Singleton<MyGameInfo>.Instance.PigProgress;
-        SetButtonNum(Singleton<MyGameInfo>.Instance.PigVideo);
+        UiObjs["proMoney"].asProgress.value = MyGameInfo.Instance.PigProgress;
+        SetButtonNum(MyGameInfo.Instance.PigVideo);
     }
 
     void Check()
     {
-        if (Singleton<MyGameInfo>.Instance.PigProgress>=100)
+        if (MyGameInfo.Instance.PigProgress>=100)
         {
             UiObjs["imgRed2"].asImage.grayed = false;
             UiObjs["imgRed3"].asImage.grayed = false;
@@ -98,7 +98,7 @@ public class MoneyBoxView : UiBase
             UpdateTion("t2");
             return;
         }
-        if (Singleton<MyGameInfo>.Instance.PigProgress >= 80)
+        if (MyGameInfo.Instance.PigProgress >= 80)
         {
             UiObjs["imgRed2"].asImage.grayed = false;
             UiObjs["imgRed3"].asImage.grayed = true;

@@ -27,33 +27,33 @@ public class ObtainView : UiBase
         UiObjs["btnDouble"].asButton.onClick.Add(OnDouble);
         UiObjs["btnGet"].asButton.onClick.Add(OnGet);
         var graph = UiObjs["holder"].asGraph;
-        var go = new GoWrapper(Singleton<MyGameManager>.Instance.pool.Spawn("effect_hongbaog2j", Vector3.zero, Quaternion.identity).gameObject);
+        var go = new GoWrapper(MyGameManager.Instance.pool.Spawn("effect_hongbaog2j", Vector3.zero, Quaternion.identity).gameObject);
         graph.SetNativeObject(go);
     }
     void OnGet(EventContext context)
     {
-        WeChatContral.Instance.PushCoins((int)(golds * 10000), Singleton<MyGameInfo>.Instance.playerLevel, (bool b) =>
+        WeChatContral.Instance.PushCoins((int)(golds * 10000), MyGameInfo.Instance.playerLevel, (bool b) =>
         {
            
         });
-        Singleton<UiManager>.Instance.ShowWind("WithdrawView");
+        UiManager.Instance.ShowWind("WithdrawView");
         DoHideAnimation();
     }
     void OnDouble(EventContext context)
     {
         var str = "";
-        if (Singleton<MyGameInfo>.Instance.currHongbaoType==1)
+        if (MyGameInfo.Instance.currHongbaoType==1)
         {
           str = "level_up_hb_double_video";
 
         }
         //签到红包
-        if (Singleton<MyGameInfo>.Instance.currHongbaoType == 2)
+        if (MyGameInfo.Instance.currHongbaoType == 2)
         {
             str = "qd_double_video";
         }
         //消除红包
-        if (Singleton<MyGameInfo>.Instance.currHongbaoType == 4)
+        if (MyGameInfo.Instance.currHongbaoType == 4)
         {
             str = "eliminate_hb_double_video";
         }
@@ -61,38 +61,38 @@ public class ObtainView : UiBase
         {
 
         
-        Singleton<AdControl>.Instance.ShowRwAd(str, new AndroidControl.Callback (() => {    // 设置视频播放后 action  
-            Singleton<MyGameInfo>.Instance.Golds+= golds;
+        AdControl.Instance.ShowRwAd(str, () => {    // 设置视频播放后 action  
+            MyGameInfo.Instance.Golds+= golds;
             golds += golds;
             UiObjs["btnDouble"].asButton.visible = false;
             UiObjs["btnGet"].asButton.visible = true;
             isDouble = true;
-            Singleton<MyGameInfo>.Instance.haveVideoing = true;
+            MyGameInfo.Instance.haveVideoing = true;
             Refesh();
-        }), null, null);
+        }, null, null);
 
         }
 
     }
     void OnClose()
     {
-        if (Singleton<MyGameInfo>.Instance.keys >= 3)
+        if (MyGameInfo.Instance.keys >= 3)
         {
-            Singleton<UiManager>.Instance.ShowWind("BoxView");
+            UiManager.Instance.ShowWind("BoxView");
         }
         else
         {
-            if (Singleton<MyGameInfo>.Instance.isWining)
+            if (MyGameInfo.Instance.isWining)
             {
-                if (!Singleton<UiManager>.Instance.IsOpenWindow("BoxView"))
+                if (!UiManager.Instance.IsOpenWindow("BoxView"))
                 {
-                    Singleton<UiManager>.Instance.ShowWind("WinView");
+                    UiManager.Instance.ShowWind("WinView");
                 }
               
             }
             
         }
-        WeChatContral.Instance.PushCoins((int)(golds * 10000), Singleton<MyGameInfo>.Instance.playerLevel, (bool b) =>
+        WeChatContral.Instance.PushCoins((int)(golds * 10000), MyGameInfo.Instance.playerLevel, (bool b) =>
         {
         });
         DoHideAnimation();
@@ -103,15 +103,15 @@ public class ObtainView : UiBase
     protected override void OnShown()
     {
         base.OnShown();
-        golds = Singleton<MyGameInfo>.Instance.currHongbao;
+        golds = MyGameInfo.Instance.currHongbao;
         UiObjs["btnClose"].asButton.visible = false;
-        if (Singleton<MyGameInfo>.Instance.playerLevel+1==1 || Singleton<MyGameInfo>.Instance.currHongbaoType==3 || Singleton<MyGameInfo>.Instance.haveNewHongbao==0)
+        if (MyGameInfo.Instance.playerLevel+1==1 || MyGameInfo.Instance.currHongbaoType==3 || MyGameInfo.Instance.haveNewHongbao==0)
         {
             UiObjs["btnDouble"].asButton.visible = false;
             UiObjs["btnGet"].asButton.visible = true;
             UiObjs["btnClose"].asButton.visible = true;
             UiObjs["txtTime"].asTextField.text = "";
-            Singleton<MyGameInfo>.Instance.haveNewHongbao = 1;
+            MyGameInfo.Instance.haveNewHongbao = 1;
 
         }
         else
@@ -119,16 +119,16 @@ public class ObtainView : UiBase
             UiObjs["btnDouble"].asButton.visible = true;
             UiObjs["btnGet"].asButton.visible = false;
             CountDown();
-            Singleton<MyGameManager>.Instance.OnOpenHongbao();
+            MyGameManager.Instance.OnOpenHongbao();
         }
         UiObjs["n5"].asTextField.visible = false;
         
         AudioController.Play("hongbao");
-        Singleton<MyGameInfo>.Instance.Golds += golds;
+        MyGameInfo.Instance.Golds += golds;
         Refesh();
-        if (Singleton<MyGameInfo>.Instance.haveNewHongbao == 0)
+        if (MyGameInfo.Instance.haveNewHongbao == 0)
         {
-            Singleton<MyGameInfo>.Instance.haveNewHongbao = 1;
+            MyGameInfo.Instance.haveNewHongbao = 1;
         }
 
     }
@@ -157,8 +157,8 @@ public class ObtainView : UiBase
                 {
                     UiObjs["txtGet"].asTextField.text = tempf.ToString("F2") + "元已存入";
                 });
-                float tempf2 = Singleton<MyGameInfo>.Instance.Golds - golds;
-                DOTween.To(() => tempf2, (x) => tempf2 = x, Singleton<MyGameInfo>.Instance.Golds, 0.5f).OnUpdate(() =>
+                float tempf2 = MyGameInfo.Instance.Golds - golds;
+                DOTween.To(() => tempf2, (x) => tempf2 = x, MyGameInfo.Instance.Golds, 0.5f).OnUpdate(() =>
                 {
                     UiObjs["txtHaveGold"].asTextField.text = tempf2.ToString("F2") + "元";
                 });
@@ -172,8 +172,8 @@ public class ObtainView : UiBase
                 {
                     UiObjs["txtGet2"].asTextField.text = tempf.ToString("F2") + "元已存入";
                 });
-                float tempf2 = Singleton<MyGameInfo>.Instance.Golds - golds;
-                DOTween.To(() => tempf2, (x) => tempf2 = x, Singleton<MyGameInfo>.Instance.Golds, 0.5f).OnUpdate(() =>
+                float tempf2 = MyGameInfo.Instance.Golds - golds;
+                DOTween.To(() => tempf2, (x) => tempf2 = x, MyGameInfo.Instance.Golds, 0.5f).OnUpdate(() =>
                 {
                     UiObjs["txtHaveGold2"].asTextField.text = tempf2.ToString("F2") + "元";
                 });
