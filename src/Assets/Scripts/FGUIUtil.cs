@@ -36,7 +36,7 @@ public static class FGUIUtil
         }
         else
         {
-            final += (Vector2)obj.LocalToGlobal(Vector2.zero);
+            final += obj.LocalToGlobal(Vector2.zero);
             obj = obj.parent;
         }
         return final;

@@ -65,7 +65,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         }
         if (isChannel)
         {
-            playerLevel2 = 150;
+            playerLevel2 = maxLevel;
         }
     }
 
@@ -276,7 +276,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
 
     public float GetHongbaoHalf()
     {
-        float half = (float)(int)(GetHongbao() / 2f * 100f) / 100f;
+        float half = (int)(GetHongbao() / 2f * 100f) / 100f;
         if (half < 0.01f)
         {
             half = 0.01f;

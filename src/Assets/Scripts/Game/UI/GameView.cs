@@ -466,7 +466,7 @@ public class GameView : FUIFramework.UiBase
                 contentPane.SetChildIndex(UiObjs["btnHint"], 100);
                 contentPane.SetChildIndex(UiObjs["txtHint"], 101);
 
-                var pos = FGUIUtil.StagePosFairyGuiToWorld((Vector2)(UiObjs["btnHint"].position + new Vector3(80, 80)));
+                var pos = FGUIUtil.StagePosFairyGuiToWorld(UiObjs["btnHint"].position + new Vector3(80, 80));
                 MyGameManager.Instance.finger.position = new Vector3(pos.x,pos.y,0);
 
                 TileButton.CanTouch = false;
@@ -478,7 +478,7 @@ public class GameView : FUIFramework.UiBase
                 contentPane.SetChildIndex(UiObjs["btnUpdate"], 100);
                 contentPane.SetChildIndex(UiObjs["txtUpdate"], 101);
 
-                var pos = FGUIUtil.StagePosFairyGuiToWorld((Vector2)(UiObjs["btnUpdate"].position + new Vector3(80, 80)));
+                var pos = FGUIUtil.StagePosFairyGuiToWorld(UiObjs["btnUpdate"].position + new Vector3(80, 80));
                 MyGameManager.Instance.finger.position = new Vector3(pos.x, pos.y, 0);
 
                 TileButton.CanTouch = false;
@@ -522,7 +522,7 @@ public class GameView : FUIFramework.UiBase
             contentPane.SetChildIndex(UiObjs["btnBackOne"], 100);
             contentPane.SetChildIndex(UiObjs["txtBack"], 101);
 
-            var pos = FGUIUtil.StagePosFairyGuiToWorld((Vector2)(UiObjs["btnBackOne"].position + new Vector3(80, 80)));
+            var pos = FGUIUtil.StagePosFairyGuiToWorld(UiObjs["btnBackOne"].position + new Vector3(80, 80));
             MyGameManager.Instance.finger.position = new Vector3(pos.x, pos.y, 0);
         }
         if (MyGameInfo.Instance.playerLevel == 0 && isGuide)
