@@ -26,18 +26,18 @@ public class MyGameManager : Singleton<MyGameManager>
     //胜利/开宝箱 插屏广告控制参数
     string winExtraParams;
     int winStart;
-    int failStar;
+    int failStart;
     int winInterval;
     int failInterval;
 
     //刷新/唤醒 插屏广告控制参数
     string refreshExtraParams = "";
-    int refreshStar;
+    int refreshStart;
     int refreshInterval;
 
     //唤醒/复活 广告控制参数
     string awakenExtraParams="";
-    int awakenStar;
+    int awakenStart;
     int awakenInterval;
 
     public PathologicalGames.SpawnPool pool;
@@ -76,41 +76,41 @@ public class MyGameManager : Singleton<MyGameManager>
     }
     void GetAdIntExtraParams()
     {
-        AdControl.Instance.GetAdIntExtraParams("level_up", (string info) => {
-            Debug.Log("胜利插屏信息：" + info);
-            winExtraParams = info;
+        AdControl.Instance.GetAdIntExtraParams("level_up", (string winInfo) => {
+            Debug.Log("胜利插屏信息：" + winInfo);
+            winExtraParams = winInfo;
             if (winExtraParams.Length > 0)
             {
                 winStart = int.Parse(winExtraParams.Substring(0, 1));
                 winInterval = int.Parse(winExtraParams.Substring(2, 1));
             }
 
-            AdControl.Instance.GetAdIntExtraParams("level_fail", (string inf) =>
+            AdControl.Instance.GetAdIntExtraParams("level_fail", (string failInfo) =>
             {
-                Debug.Log("失败插屏信息：" + inf);
-                failExtraParams = inf;
+                Debug.Log("失败插屏信息：" + failInfo);
+                failExtraParams = failInfo;
                 if (failExtraParams.Length > 0)
                 {
-                    failStar = int.Parse(failExtraParams.Substring(0, 1));
+                    failStart = int.Parse(failExtraParams.Substring(0, 1));
                     failInterval = int.Parse(failExtraParams.Substring(2, 1));
                 }
                 
-                AdControl.Instance.GetAdIntExtraParams("home", (string inff) =>
+                AdControl.Instance.GetAdIntExtraParams("home", (string refreshInfo) =>
                 {
-                    Debug.Log("刷新插屏信息：" + inff);
-                    refreshExtraParams = inff;
+                    Debug.Log("刷新插屏信息：" + refreshInfo);
+                    refreshExtraParams = refreshInfo;
                     if (refreshExtraParams.Length > 0)
                     {
-                        refreshStar = int.Parse(refreshExtraParams.Substring(0, 1));
+                        refreshStart = int.Parse(refreshExtraParams.Substring(0, 1));
                         refreshInterval = int.Parse(refreshExtraParams.Substring(2, 1));
                     }
-                    AdControl.Instance.GetAdIntExtraParams("game_awaken", (string inffff) =>
+                    AdControl.Instance.GetAdIntExtraParams("game_awaken", (string awakenInfo) =>
                     {
-                        Debug.Log("唤醒插屏信息：" + inffff);
-                        awakenExtraParams = inffff;
+                        Debug.Log("唤醒插屏信息：" + awakenInfo);
+                        awakenExtraParams = awakenInfo;
                         if (awakenExtraParams.Length > 0)
                         {
-                            awakenStar = int.Parse(awakenExtraParams.Substring(0, 1));
+                            awakenStart = int.Parse(awakenExtraParams.Substring(0, 1));
                             awakenInterval = int.Parse(awakenExtraParams.Substring(2, 1));
                         }
                     });
@@ -320,16 +320,16 @@ public class MyGameManager : Singleton<MyGameManager>
             }
             return;
         }
-        List<TileButton> lList = destoryTiles;
+        List<TileButton> removeTiles = destoryTiles;
         destoryTiles = null;
         sequence = DOTween.Sequence();
-        for (int i = 0; i < lList.Count; i++)
+        for (int i = 0; i < removeTiles.Count; i++)
         {
-            sequence.Insert(0.5f, lList[i].transform.parent.DOScale(0, 0.3f));
-            lList[i].Remove();
+            sequence.Insert(0.5f, removeTiles[i].transform.parent.DOScale(0, 0.3f));
+            removeTiles[i].Remove();
         }
         sequence.InsertCallback(0.5f, () => {
-            Transform t = pool.Spawn("effect_xiaochu", lList[1].transform.position, Quaternion.identity);
+            Transform t = pool.Spawn("effect_xiaochu", removeTiles[1].transform.position, Quaternion.identity);
             AudioController.Play("clear");
             if (MyGameInfo.Instance.playerLevel == 0)
             {
@@ -356,7 +356,7 @@ public class MyGameManager : Singleton<MyGameManager>
                 OnWining();
             });
         }
-        else if (lList[0].type == MyGameInfo.hongbaoType)//开红包
+        else if (removeTiles[0].type == MyGameInfo.hongbaoType)//开红包
         {
             sequence.InsertCallback(0.6f, () => {
                 MyGameInfo.Instance.currHongbaoType = 4;
@@ -376,22 +376,22 @@ public class MyGameManager : Singleton<MyGameManager>
     {
         if (tiles.Count > 0)
         {
-            int r = tiles.Count;
-            List<TileButton> rl = new List<TileButton>();
+            int insertIndex = tiles.Count;
+            List<TileButton> sameTiles = new List<TileButton>();
             for (int i = 0; i < tiles.Count; i++)
             {
                 if (tiles[i].type == tile.type)
                 {
-                    r = i + 1;
-                    rl.Add(tiles[i]);
+                    insertIndex = i + 1;
+                    sameTiles.Add(tiles[i]);
                 }
             }
-            rl.Add(tile);
-            tiles.Insert(r, tile);
+            sameTiles.Add(tile);
+            tiles.Insert(insertIndex, tile);
             MoveList(0);
-            if (rl.Count == 3)
+            if (sameTiles.Count == 3)
             {
-                destoryTiles = rl;
+                destoryTiles = sameTiles;
                 for (int i = 0; i < destoryTiles.Count; i++)
                 {
                     tiles.Remove(destoryTiles[i]);
@@ -404,9 +404,9 @@ public class MyGameManager : Singleton<MyGameManager>
             MoveList(tiles.Count - 1);
         }
     }
-    void MoveList(int starIndex)
+    void MoveList(int startIndex)
     {
-        for (int i = starIndex; i < tiles.Count; i++)
+        for (int i = startIndex; i < tiles.Count; i++)
         {
             if (tiles[i].transform.parent.position != tilePoints[i])
             {
@@ -473,23 +473,23 @@ public class MyGameManager : Singleton<MyGameManager>
             hints.Add(type);
             return hints;
         }
-        int c = 0;
+        int lastType = 0;
         for (int i = 0; i < tiles.Count; i++)
         {
-            if (c == 0)
+            if (lastType == 0)
             {
-                c = tiles[i].type;
+                lastType = tiles[i].type;
             }
             else
             {
-                if (c == tiles[i].type)
+                if (lastType == tiles[i].type)
                 {
                     hints.Add(tiles[i].type);
                     return hints;
                 }
                 else
                 {
-                    c = tiles[i].type;
+                    lastType = tiles[i].type;
                 }
             }
         }
@@ -537,7 +537,7 @@ public class MyGameManager : Singleton<MyGameManager>
     {
        if (failExtraParams.Length > 0)
         {
-            if (level < failStar)
+            if (level < failStart)
             {
                 return false;
             }else if (level % failInterval == 0)
@@ -557,7 +557,7 @@ public class MyGameManager : Singleton<MyGameManager>
     {
         if (refreshExtraParams.Length > 0)
         {
-            if (level < refreshStar)
+            if (level < refreshStart)
             {
                 return false;
             }
@@ -578,7 +578,7 @@ public class MyGameManager : Singleton<MyGameManager>
     {
         if (awakenExtraParams.Length > 0)
         {
-            if (level < awakenStar)
+            if (level < awakenStart)
             {
                 return false;
             }
