@@ -165,7 +165,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         set { PlayerPrefs.SetInt("allStars", value); }
     }
 
-    public HongBaoConfig GetGradeConfigConfig(int grade)
+    public HongBaoConfig GetGradeConfig(int grade)
     {
         return _eeDataManager.Get<HongBaoConfig>(grade);
     }
@@ -198,7 +198,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         string lastClick = PlayerPrefs.GetString(key, DateTime.MinValue.ToString());
         if (!IsOneDay(DateTime.Now, DateTime.Parse(lastClick)))
         {
-            PlayerPrefs.SetString("click" + clickId, DateTime.Now.ToString());
+            PlayerPrefs.SetString(key, DateTime.Now.ToString());
             return false;
         }
         return true;
@@ -254,7 +254,7 @@ public class MyGameInfo : Util.Singleton<MyGameInfo>
         if (newGrade != grade)
         {
             grade = newGrade;
-            gradeConfig = GetGradeConfigConfig(grade);
+            gradeConfig = GetGradeConfig(grade);
         }
     }
 
