@@ -66,7 +66,7 @@ public class FailView : UiBase
         AdControl.Instance.HideBanner();
     }
 
-    private void HintAD()
+    private void HideAD()
     {
         AdControl.Instance.HideMessageAd();
     }
@@ -74,6 +74,6 @@ public class FailView : UiBase
     protected override void OnHide()
     {
         base.OnHide();
-        HintAD();
+        HideAD();
     }
 }

@@ -106,7 +106,7 @@ public class SignInView : UiBase
         MyGameInfo.Instance.currHongbao = MyGameInfo.Instance.GetHongbao();
         MyGameInfo.Instance.currHongbaoType = 2;
         UiManager.Instance.ShowWind("ObtainView");
-        HintAD();
+        HideAD();
         DoHideAnimation();
     }
     private void OnSigin()
@@ -135,7 +135,7 @@ public class SignInView : UiBase
         AdControl.Instance.ShowMessageAd("msg");
         AdControl.Instance.HideBanner();
     }
-    private void HintAD()
+    private void HideAD()
     {
         AdControl.Instance.HideMessageAd();
 
@@ -143,7 +143,7 @@ public class SignInView : UiBase
     protected override void OnHide()
     {
         base.OnHide();
-        HintAD();
+        HideAD();
         MyGameManager.Instance.OnOpen -= Instance_OnOpen;
 
         TileButton.CanTouch = true;

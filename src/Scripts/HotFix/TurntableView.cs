@@ -106,7 +106,7 @@ public class TurntableView : UiBase
             MyGameInfo.Instance.currHongbaoType = 3;
             UiManager.Instance.ShowWind("ObtainView");
             MyGameInfo.Instance.isPan = true;
-            HintAD();
+            HideAD();
         }
         if(i == 1)
         {
@@ -144,7 +144,7 @@ public class TurntableView : UiBase
                 MyGameInfo.Instance.currHongbaoType = 3;
                 UiManager.Instance.ShowWind("ObtainView");
                 MyGameInfo.Instance.isPan = true;
-                HintAD();
+                HideAD();
             }
             if (n == 0)
             {
@@ -424,7 +424,7 @@ public class TurntableView : UiBase
         AdControl.Instance.ShowMessageAd("msg");
         AdControl.Instance.HideBanner();
     }
-    private void HintAD()
+    private void HideAD()
     {
         AdControl.Instance.HideMessageAd();
     }
@@ -432,7 +432,7 @@ public class TurntableView : UiBase
     {
         base.OnHide();
         TileButton.CanTouch = true;
-        HintAD();
+        HideAD();
         ((GGraph)UiObjs["n10"]).position = new Vector3(-1000, 0, 0);
         ((GTextField)UiObjs["n11"]).text = "";
     }

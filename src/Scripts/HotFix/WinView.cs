@@ -33,7 +33,7 @@ public class WinView : UiBase
     protected override void DoHideAnimation()
     {
         base.DoHideAnimation();
-        HintAD();
+        HideAD();
     }
     private void OnHome(EventContext context)
     {
@@ -52,15 +52,15 @@ public class WinView : UiBase
         SetStars(MyGameManager.Instance.currStars);
         ShowAD();
         MyGameInfo.Instance.isWining = false;
-        SetClcik(false);
+        SetClick(false);
         int i = 0;
         DOTween.To(() => i, x => i = x, 1, 1).OnComplete(delegate {
 
-            SetClcik(true);
+            SetClick(true);
         }) ;
 
     }
-    private void SetClcik(bool b)
+    private void SetClick(bool b)
     {
         ((GButton)UiObjs["btnHome"]).touchable = b;
         ((GButton)UiObjs["btnNext"]).touchable = b;
@@ -88,7 +88,7 @@ public class WinView : UiBase
         AdControl.Instance.ShowMessageAd("msg");
         AdControl.Instance.HideBanner();
     }
-    private void HintAD()
+    private void HideAD()
     {
         AdControl.Instance.HideMessageAd();
        
@@ -96,7 +96,7 @@ public class WinView : UiBase
     protected override void OnHide()
     {
         base.OnHide();
-        HintAD();
+        HideAD();
 
     }
 }

@@ -118,7 +118,7 @@ public class BoxView : UiBase
             UiObjs["btnGetThree"].asButton.visible = false;
             UiObjs["btnDouble"].asButton.visible = false;
             UiObjs["groupKeys"].asGroup.visible = true;
-            HintItemVideo();
+            HideItemVideo();
             Refresh();
             if (id != -1)
             {
@@ -136,7 +136,7 @@ public class BoxView : UiBase
             UiManager.Instance.ShowWind("WinView");
         }
     }
-    void HintItemVideo()
+    void HideItemVideo()
     {
         for (int i = 0; i < 9; i++)
         {
@@ -189,7 +189,7 @@ public class BoxView : UiBase
         AdControl.Instance.ShowMessageAd("msg", 0, 0, null, null, null);
         AdControl.Instance.HideBanner();
     }
-    void HintAD()
+    void HideAD()
     {
         AdControl.Instance.HideMessageAd();
     }

@@ -260,7 +260,7 @@ public class MyGameManager : Singleton<MyGameManager>
     }
     string failExtraParams="";
 
-    public void HindBG()
+    public void HideBG()
     {
         loadBG.gameObject.SetActive(false);
     }

@@ -26,7 +26,7 @@ public class MainView : UiBase
 
         UiObjs["btnSign"].asButton.onClick.Add(OnSigin);
         UiObjs["btnTurntable"].asButton.onClick.Add(OnTurntable);
-        UiObjs["btnWthdraw"].asButton.onClick.Add(OnWthdraw);
+        UiObjs["btnWthdraw"].asButton.onClick.Add(OnWithdraw);
         UiObjs["btnStart"].asButton.onClick.Add(OnStart);
         UiObjs["btnOpenMusic"].asButton.onClick.Add(()=> {
             AudioController.SetCategoryVolume("Music", 1 );
@@ -44,7 +44,7 @@ public class MainView : UiBase
         });
         UiCtrls["c1"].selectedIndex = 1;
 
-        MyGameManager.Instance.HindBG();
+        MyGameManager.Instance.HideBG();
         if (MyGameInfo.Instance.isChannel)
         {
             UiObjs["btnLevel"].asButton.onClick.Add(OnLevel);
@@ -71,7 +71,7 @@ public class MainView : UiBase
             AdControl.Instance.SendEvent("drawu", MyGameInfo.Instance.currLevel.ToString());
         }
     }
-    private void OnWthdraw(EventContext context)
+    private void OnWithdraw(EventContext context)
     {
         UiManager.Instance.ShowWind("WithdrawView");
         AdControl.Instance.SendEvent("task_clicku", MyGameInfo.Instance.currLevel.ToString());

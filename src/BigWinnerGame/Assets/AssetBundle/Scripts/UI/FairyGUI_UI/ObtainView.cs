@@ -68,7 +68,7 @@ public class ObtainView : UiBase
             UiObjs["btnGet"].asButton.visible = true;
             isDouble = true;
             MyGameInfo.Instance.haveVideoing = true;
-            Refesh();
+            Refresh();
         }, null, null);
 
         }
@@ -125,7 +125,7 @@ public class ObtainView : UiBase
         
         AudioController.Play("hongbao");
         MyGameInfo.Instance.Golds += golds;
-        Refesh();
+        Refresh();
         if (MyGameInfo.Instance.haveNewHongbao == 0)
         {
             MyGameInfo.Instance.haveNewHongbao = 1;
@@ -145,7 +145,7 @@ public class ObtainView : UiBase
             UiObjs["btnClose"].asButton.visible = true;
         });
     }
-    void Refesh()
+    void Refresh()
     {
       
             if (golds >= 1)
