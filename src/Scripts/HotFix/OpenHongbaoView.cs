@@ -104,10 +104,10 @@ public class OpenHongbaoView : UiBase
     }
     private void CountDown()
     {
-        int i = 3;
-        DOTween.To(() => i, x => i = x, 0, 3).SetEase(Ease.Linear).OnUpdate(() =>
+        int seconds = 3;
+        DOTween.To(() => seconds, x => seconds = x, 0, 3).SetEase(Ease.Linear).OnUpdate(() =>
         {
-            UiObjs["txtTime"].text = i.ToString();
+            UiObjs["txtTime"].text = seconds.ToString();
 
         }).OnComplete(() =>
         {

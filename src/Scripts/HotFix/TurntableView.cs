@@ -58,32 +58,32 @@ public class TurntableView : UiBase
         AdControl.Instance.ShowRwAd("lucky_zp_video", delegate
         {
 
-            int b = GetNum();
+            int cell = GetNum();
            
             SettingClick(false);
             ReSet();
 
-            Debug.Log(b);
-            float rotation = 1800 + b * 60;
+            Debug.Log(cell);
+            float rotation = 1800 + cell * 60;
             pan.TweenRotate(rotation, 4.5f).OnComplete(delegate ()
             {
-                Jiesuan(b);
+                Jiesuan(cell);
             });
 
         });
     }
     private void OnFree()
     {
-        int b = GetNum();
+        int cell = GetNum();
 
         SettingClick(false);
         ReSet();
 
-        Debug.Log(b);
-        float rotation = 1800 + b * 60;
+        Debug.Log(cell);
+        float rotation = 1800 + cell * 60;
         pan.TweenRotate(rotation, 4.5f).OnComplete(delegate ()
         {
-            Jiesuan(b);
+            Jiesuan(cell);
         });
     }
     private void GetGit()

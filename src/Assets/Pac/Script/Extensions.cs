@@ -14,16 +14,16 @@ public static class Extensions
     /// sprites:需要设置的图片组，顺时针
     /// return：转盘静止时指针相对于格子的位置（整数）
     /// </summary>
-    public static int StartTurn(this RectTransform transTurntableTrans, float distance, float time, bool isRange, int rangeNum, TweenCallback callback = null, params Sprite[] sprites)
+    public static int StartTurn(this RectTransform turntableTrans, float distance, float time, bool isRange, int rangeNum, TweenCallback callback = null, params Sprite[] sprites)
     {
-        float radii = transTurntableTrans.sizeDelta.x;
+        float radii = turntableTrans.sizeDelta.x;
         float targetAngle;
         int randomUnit = 0;
 
         // 根据半径动态生成子物体位置（六个格子）
         for (int i = 0; i < 6; i++)
         {
-            var image = transTurntableTrans.GetChild(i).GetComponent<Image>();
+            var image = turntableTrans.GetChild(i).GetComponent<Image>();
             if (sprites.Length != 0)
                 image.overrideSprite = sprites[i];
             else
@@ -68,7 +68,7 @@ public static class Extensions
             randomUnit = Random.Range(0, 360);
             targetAngle = 1800 + randomUnit;
         }
-        transTurntableTrans.DOLocalRotate(new Vector3(0f, 0f, targetAngle), time, RotateMode.FastBeyond360)
+        turntableTrans.DOLocalRotate(new Vector3(0f, 0f, targetAngle), time, RotateMode.FastBeyond360)
             .OnComplete(callback);
 
         if (isRange)

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class GoldAnim
 {
-    public static void DoAnim(GComponent obj,Vector2 starPos,Vector2 endPos)
+    public static void DoAnim(GComponent obj,Vector2 startPos,Vector2 endPos)
     {
         System.Random random = new System.Random();
         float time = 0;
@@ -21,18 +21,18 @@ public static class GoldAnim
             if (time >= 0.05f)
             {
                 time = 0;
-                OneGold(random,starPos,endPos,obj);
+                OneGold(random,startPos,endPos,obj);
             }
         });
     }
-    static void OneGold(System.Random random,Vector2 starPos,Vector2 endPos,GComponent obj)
+    static void OneGold(System.Random random,Vector2 startPos,Vector2 endPos,GComponent obj)
     {
         GImage image = UIPackage.CreateObject("MainPanel", "icon").asImage;
         obj.AddChild(image);
-        image.position = starPos;
+        image.position = startPos;
         GameObject.Destroy(image.displayObject.gameObject, 3);
-        int ranD = random.Next(0, 50);
-        image.TweenMove(new Vector2(ranD * GetOneOrMinusOne(random), (50 - ranD) * GetOneOrMinusOne(random)) + starPos, 1).SetEase(EaseType.BackOut).OnComplete(delegate () {
+        int offset = random.Next(0, 50);
+        image.TweenMove(new Vector2(offset * GetOneOrMinusOne(random), (50 - offset) * GetOneOrMinusOne(random)) + startPos, 1).SetEase(EaseType.BackOut).OnComplete(delegate () {
             image.TweenMove(endPos, 1).SetEase(EaseType.BackIn).OnComplete(delegate () {
                 image.visible = false;
                 obj.RemoveChild(image);

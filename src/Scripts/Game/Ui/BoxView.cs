@@ -10,8 +10,8 @@ public class BoxView : UiBase
     int openNum;
     System.Random random = new System.Random();
     int id = -1;
-    float addD;
-    float addD2;
+    float totalGet;
+    float unpaidGet;
     PathologicalGames.SpawnPool pool;
     List<int> openId;
     List<Transform> effects;
@@ -58,8 +58,8 @@ public class BoxView : UiBase
         {
             needGet = 0.01f;
         }
-        addD += needGet;
-        addD2 += needGet;
+        totalGet += needGet;
+        unpaidGet += needGet;
         item.GetChild("imgClose").asImage.visible = false;
         item.GetChild("GroupOpen").asGroup.visible = true;
         item.GetChild("txtGold").asTextField.text = "+" + needGet + "元";
@@ -81,10 +81,10 @@ public class BoxView : UiBase
                 UiObjs["btnNo"].asButton.visible = true;
             });
             ShowItemVideo();
-            MyGameInfo.Instance.currHongbao = addD2;
+            MyGameInfo.Instance.currHongbao = unpaidGet;
             MyGameInfo.Instance.currHongbaoType = 3;
             UiManager.Instance.ShowWind("ObtainView");
-            addD2 = 0;
+            unpaidGet = 0;
         }
         AudioController.Play("hongbao");
     }
@@ -97,7 +97,7 @@ public class BoxView : UiBase
     void OnDouble(EventContext context)
     {
         AdControl.Instance.ShowRwAd("box_double_video", () => {
-            MyGameInfo.Instance.currHongbao = addD;
+            MyGameInfo.Instance.currHongbao = totalGet;
             MyGameInfo.Instance.currHongbaoType = 3;
             UiManager.Instance.ShowWind("ObtainView");
             DoHideAnimation();
@@ -157,8 +157,8 @@ public class BoxView : UiBase
     protected override void OnShown()
     {
         base.OnShown();
-        addD = 0;
-        addD2 = 0;
+        totalGet = 0;
+        unpaidGet = 0;
         openNum = 0;
         openId = new List<int>();
         effects = new List<Transform>();

@@ -439,8 +439,8 @@ public class GameView : FUIFramework.UiBase
 
         TileButton.CanTouch = true;
 
-        int N0 = 0;
-        DOTween.To(() => N0, x => N0 = x, 1, 0.5f).OnComplete(() => {
+        int progress = 0;
+        DOTween.To(() => progress, x => progress = x, 1, 0.5f).OnComplete(() => {
             if (MyGameInfo.Instance.playerLevel == 0)
             {
                 UiObjs["groupHintMask"].asGroup.visible = true;
@@ -536,8 +536,8 @@ public class GameView : FUIFramework.UiBase
             {
                 MyGameManager.Instance.finger.position = guideTiles[clickN].transform.position + new Vector3(0.5f,-0.5f);
 
-                int N0 = 0;
-                DOTween.To(() => N0, x => N0 = x, 1, 0.3f).OnComplete(() => {
+                int progress = 0;
+                DOTween.To(() => progress, x => progress = x, 1, 0.3f).OnComplete(() => {
 
                     MyGameManager.Instance.levelControll.SetAllTilesClick(false);
                     MyGameManager.Instance.levelControll.SetClickTile(0);
@@ -667,9 +667,9 @@ public class GameView : FUIFramework.UiBase
             }
             lastTime = currTime;
         }
-        float N0 = 0;
-        tween = DOTween.To(() => N0, x => N0 = x, MyGameInfo.Instance.levelTime, MyGameInfo.Instance.levelTime).SetEase(Ease.Linear).OnUpdate(() => {
-            currTime = lastTime - N0;
+        float elapsed = 0;
+        tween = DOTween.To(() => elapsed, x => elapsed = x, MyGameInfo.Instance.levelTime, MyGameInfo.Instance.levelTime).SetEase(Ease.Linear).OnUpdate(() => {
+            currTime = lastTime - elapsed;
 
             UiObjs["proTime"].asProgress.value = currTime;
 

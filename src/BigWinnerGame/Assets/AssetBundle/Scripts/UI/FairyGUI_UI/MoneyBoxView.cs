@@ -26,8 +26,8 @@ public class MoneyBoxView : UiBase
         UiObjs["btnNo"].asButton.onClick.Add(OnClose);
 
         var graph = UiObjs["holder"].asGraph;
-        var go = new GoWrapper(MyGameManager.Instance.pool.Spawn("effect_hongbao",  Vector3.zero, Quaternion.identity).gameObject);
-        graph.SetNativeObject(go);
+        var wrapper = new GoWrapper(MyGameManager.Instance.pool.Spawn("effect_hongbao",  Vector3.zero, Quaternion.identity).gameObject);
+        graph.SetNativeObject(wrapper);
     }
     void OnClose(EventContext context)
     {

@@ -27,8 +27,8 @@ public class ObtainView : UiBase
         UiObjs["btnDouble"].asButton.onClick.Add(OnDouble);
         UiObjs["btnGet"].asButton.onClick.Add(OnGet);
         var graph = UiObjs["holder"].asGraph;
-        var go = new GoWrapper(MyGameManager.Instance.pool.Spawn("effect_hongbaog2j", Vector3.zero, Quaternion.identity).gameObject);
-        graph.SetNativeObject(go);
+        var wrapper = new GoWrapper(MyGameManager.Instance.pool.Spawn("effect_hongbaog2j", Vector3.zero, Quaternion.identity).gameObject);
+        graph.SetNativeObject(wrapper);
     }
     void OnGet(EventContext context)
     {
@@ -135,9 +135,9 @@ public class ObtainView : UiBase
     void CountDown()
     {
 
-        int temp = 3;
-        DOTween.To(() => temp, (x) => temp = x, 0, 3).SetEase(Ease.Linear).OnUpdate(() => {
-            UiObjs["txtTime"].text = temp.ToString();
+        int seconds = 3;
+        DOTween.To(() => seconds, (x) => seconds = x, 0, 3).SetEase(Ease.Linear).OnUpdate(() => {
+            UiObjs["txtTime"].text = seconds.ToString();
             
 
         }).OnComplete(()=> {
@@ -152,30 +152,30 @@ public class ObtainView : UiBase
             {
                 UiObjs["groupBig"].asGroup.visible = true;
                 UiObjs["groupMin"].asGroup.visible = false;
-                float tempf = 0;
-                DOTween.To(() => tempf, (x) => tempf = x, golds, 0.5f).OnUpdate(() =>
+                float shownGet = 0;
+                DOTween.To(() => shownGet, (x) => shownGet = x, golds, 0.5f).OnUpdate(() =>
                 {
-                    UiObjs["txtGet"].asTextField.text = tempf.ToString("F2") + "元已存入";
+                    UiObjs["txtGet"].asTextField.text = shownGet.ToString("F2") + "元已存入";
                 });
-                float tempf2 = MyGameInfo.Instance.Golds - golds;
-                DOTween.To(() => tempf2, (x) => tempf2 = x, MyGameInfo.Instance.Golds, 0.5f).OnUpdate(() =>
+                float shownGolds = MyGameInfo.Instance.Golds - golds;
+                DOTween.To(() => shownGolds, (x) => shownGolds = x, MyGameInfo.Instance.Golds, 0.5f).OnUpdate(() =>
                 {
-                    UiObjs["txtHaveGold"].asTextField.text = tempf2.ToString("F2") + "元";
+                    UiObjs["txtHaveGold"].asTextField.text = shownGolds.ToString("F2") + "元";
                 });
             }
             else
             {
                 UiObjs["groupBig"].asGroup.visible = false;
                 UiObjs["groupMin"].asGroup.visible = true;
-                float tempf = 0;
-                DOTween.To(() => tempf, (x) => tempf = x, golds, 0.5f).OnUpdate(() =>
+                float shownGet = 0;
+                DOTween.To(() => shownGet, (x) => shownGet = x, golds, 0.5f).OnUpdate(() =>
                 {
-                    UiObjs["txtGet2"].asTextField.text = tempf.ToString("F2") + "元已存入";
+                    UiObjs["txtGet2"].asTextField.text = shownGet.ToString("F2") + "元已存入";
                 });
-                float tempf2 = MyGameInfo.Instance.Golds - golds;
-                DOTween.To(() => tempf2, (x) => tempf2 = x, MyGameInfo.Instance.Golds, 0.5f).OnUpdate(() =>
+                float shownGolds = MyGameInfo.Instance.Golds - golds;
+                DOTween.To(() => shownGolds, (x) => shownGolds = x, MyGameInfo.Instance.Golds, 0.5f).OnUpdate(() =>
                 {
-                    UiObjs["txtHaveGold2"].asTextField.text = tempf2.ToString("F2") + "元";
+                    UiObjs["txtHaveGold2"].asTextField.text = shownGolds.ToString("F2") + "元";
                 });
             }
         
