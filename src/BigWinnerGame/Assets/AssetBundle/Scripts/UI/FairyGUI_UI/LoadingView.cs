@@ -1,5 +1,4 @@
 using FUIFramework;
-using Util;
 using FairyGUI;
 using UnityEngine;
 using DG.Tweening;

@@ -1,6 +1,5 @@
 using System;
 using FUIFramework;
-using Util;
 using FairyGUI;
 using UnityEngine;
 using DG.Tweening;
